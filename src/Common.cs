@@ -64,6 +64,8 @@ namespace Velvirex.SyncSide
 				var uriPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
 				if (uriPath.StartsWith("file:\\"))
 					uriPath = uriPath.Substring(6);
+				else if (uriPath.StartsWith("file:/"))
+					uriPath = uriPath.Substring(5);
 				return uriPath;
 			}
 		}
