@@ -71,7 +71,7 @@ namespace Velvirex.SyncSide
 		}
         private static AppSettings LoadSettings()
         {
-            var filePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, SettingsFileName);
+            var filePath = Path.Combine(AppPath, SettingsFileName);
             AppSettings settings = new AppSettings();
             if (File.Exists(filePath))
             {

@@ -1,8 +1,9 @@
+using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using CORE;
-using CORE.Support;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -23,21 +24,29 @@ namespace Velvirex.SyncSide.Tests
 		}
 
 		[Fact]
-		public void SettingsComeFromTheShippedFileAndASavedChangeLandsInIt()
+		public void SettingsComeFromTheShippedFileAndASavedChangeIsReadBack()
 		{
 			var synchronizer = Plugin.Start(new CoreConnectionV8(), new RecordingLogger());
 			var file = Path.Combine(Common.AppPath, "Velvirex.Settings.Json");
 			var shipped = File.ReadAllText(file);
-			Assert.Equal((string)JObject.Parse(shipped)["SupportEmailAddress"], synchronizer.SupportEmailAddress);
+			var settingsField = typeof(Common).GetField("_settings", BindingFlags.NonPublic | BindingFlags.Static);
+			var loaded = settingsField.GetValue(null);
+			var baseDirectory = AppContext.BaseDirectory;
+			// The platform that loads the plug-in runs from a folder of its own.
+			AppContext.SetData("APP_CONTEXT_BASE_DIRECTORY", Directory.CreateTempSubdirectory().FullName);
 			try
 			{
+				settingsField.SetValue(null, null);
+				Assert.Equal((string)JObject.Parse(shipped)["SupportEmailAddress"], synchronizer.SupportEmailAddress);
 				Common.Settings.UploadTimerInMinutes = 15;
 				Common.SaveSettings();
-				Assert.Equal(15, FileStorage.LoadFromFile<AppSettings>(file).UploadTimerInMinutes);
+				settingsField.SetValue(null, null);
+				Assert.Equal(15, Common.Settings.UploadTimerInMinutes);
 			}
 			finally
 			{
-				Common.Settings.UploadTimerInMinutes = 0;
+				AppContext.SetData("APP_CONTEXT_BASE_DIRECTORY", baseDirectory);
+				settingsField.SetValue(null, loaded);
 				File.WriteAllText(file, shipped);
 			}
 		}
