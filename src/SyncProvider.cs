@@ -264,6 +264,8 @@ namespace Velvirex.SyncSide
 				while (true)
 				{
 					var orderFiles = Directory.GetFiles(Common.OutboxLocation, "*.Order");
+					if (orderFiles.Length == 0)
+						break;
 					var orderList = new List<Dictionary<string, object>>();
 					var fileCount = 0;
 					foreach (var orderFilePath in orderFiles)
@@ -290,7 +292,6 @@ namespace Velvirex.SyncSide
 							var isFtpOnline = IsOnline();
 							if (!isFtpOnline.IsGood)
 							{
-								File.Delete(orderFilePath);
 								File.Delete(newOrderFilePath);
 								throw new Exception("FTP Offline with the following:\n\tError: " + isFtpOnline.Message + "\n\tStack:CientAccess.SendToFtp\n" + ex.ToString());
 							}

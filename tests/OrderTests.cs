@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using CORE;
 using Xunit;
@@ -9,6 +10,11 @@ namespace Velvirex.SyncSide.Tests
 {
 	public class OrderTests
 	{
+		private class UploadingClientAccess : ClientAccess
+		{
+			public void Upload() => SendToFTP(null);
+		}
+
 		private static Dictionary<string, object> SlimOrder(string key)
 		{
 			var order = new Dictionary<string, object> { ["Key"] = key, ["DateCollected"] = "2026-12-01T08:15:00", ["ReferralId"] = "REF-1", ["FacilityName"] = "Springfield Clinic" };
@@ -68,6 +74,18 @@ namespace Velvirex.SyncSide.Tests
 			{
 				Common.Settings.Outbox = outbox;
 			}
+			Assert.Empty(Directory.GetFiles(Common.OutboxLocation));
+		}
+
+		[Fact]
+		public void AnUploadRunSendsTheQueuedOrdersAndEnds()
+		{
+			Plugin.Start(new CoreConnectionV8(), new RecordingLogger());
+			File.WriteAllText(Path.Combine(Common.OutboxLocation, "ORD13.Order"), "{\"key\": \"ORD13\", \"v9Tests\": \"CV19\", \"facilityLimsId\": \"F13\"}");
+
+			Assert.True(Task.Run(() => new UploadingClientAccess().Upload()).Wait(TimeSpan.FromSeconds(30)));
+
+			Assert.Contains("\"facilityClientKey\": \"F13\"", TakeFromOutbox("ORD13"));
 			Assert.Empty(Directory.GetFiles(Common.OutboxLocation));
 		}
 	}
