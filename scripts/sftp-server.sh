@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Starts the SFTP server that stands for Velvirex's: Debian's openssh-server on 127.0.0.1:2222,
 # with the user of src/Velvirex.Settings.Json and its Inbox/ and Outbox/ folders.
-# A second call leaves a running server alone.
+# A second call leaves a running server alone. Both print the fingerprint of the server's host key,
+# the HostKeyFingerprint that the plug-in trusts.
 set -euo pipefail
 user=velvirex
 pass=velvirex-sftp
@@ -16,6 +17,7 @@ echo "$user:$pass" | chpasswd
 install -d -o "$user" -g "$user" "/home/$user/Inbox" "/home/$user/Outbox"
 if [ -f "$dir/sshd.pid" ] && kill -0 "$(cat "$dir/sshd.pid")" 2>/dev/null; then
   echo "SFTP server already running on 127.0.0.1:$port"
+  echo "Host key fingerprint: $(ssh-keygen -lf "$dir/host_ed25519_key.pub" | cut -d' ' -f2)"
   exit 0
 fi
 mkdir -p "$dir" /run/sshd
@@ -33,3 +35,4 @@ Subsystem sftp internal-sftp
 CONF
 /usr/sbin/sshd -f "$dir/sshd_config"
 echo "SFTP server started on 127.0.0.1:$port"
+echo "Host key fingerprint: $(ssh-keygen -lf "$dir/host_ed25519_key.pub" | cut -d' ' -f2)"

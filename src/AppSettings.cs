@@ -8,6 +8,7 @@ namespace Velvirex.SyncSide
         public string Outbox { get; set; }
         public string User { get; set; }
         public string Pass { get; set; }
+        public string HostKeyFingerprint { get; set; }
         public string ClientCode { get; set; }
         public string Environment { get; set; }
         public string SupportEmailAddress { get; set; }

@@ -17,6 +17,8 @@ namespace Velvirex.SyncSide
 		private SftpClient Connect()
 		{
 			var client = new SftpClient(_settings.Address, int.Parse(_settings.Port), _settings.User, _settings.Pass);
+			// Trust the server only by its host key's fingerprint in the settings, as ssh-keygen -l prints it.
+			client.HostKeyReceived += (sender, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == _settings.HostKeyFingerprint;
 			client.Connect();
 			return client;
 		}

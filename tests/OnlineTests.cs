@@ -1,3 +1,4 @@
+using CORE;
 using Xunit;
 
 namespace Velvirex.SyncSide.Tests
@@ -5,21 +6,28 @@ namespace Velvirex.SyncSide.Tests
 	public class OnlineTests
 	{
 		[Fact]
-		public void IsOnlineAnswersGoodAndAWrongPasswordAnswersItsError()
+		public void IsOnlineAnswersGoodAndAWrongPasswordOrHostKeyAnswersItsError()
 		{
-			Assert.True(Common.ClientAccess.IsOnline().IsGood);
+			var access = Plugin.Start(new CoreConnectionV8(), new RecordingLogger()).DataAccess;
+			Assert.True(access.IsOnline().IsGood);
 
 			var pass = Common.Settings.Pass;
-			Common.Settings.Pass = "wrong";
+			var hostKey = Common.Settings.HostKeyFingerprint;
 			try
 			{
-				var response = Common.ClientAccess.IsOnline();
+				Common.Settings.Pass = "wrong";
+				var response = access.IsOnline();
 				Assert.False(response.IsGood);
 				Assert.False(string.IsNullOrEmpty(response.Message));
+
+				Common.Settings.Pass = pass;
+				Common.Settings.HostKeyFingerprint = "SHA256:" + new string('A', 43);
+				Assert.False(access.IsOnline().IsGood);
 			}
 			finally
 			{
 				Common.Settings.Pass = pass;
+				Common.Settings.HostKeyFingerprint = hostKey;
 			}
 		}
 	}
