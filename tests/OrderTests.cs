@@ -78,12 +78,12 @@ namespace Velvirex.SyncSide.Tests
 		}
 
 		[Fact]
-		public void AnUploadRunSendsTheQueuedOrdersAndEnds()
+		public async Task AnUploadRunSendsTheQueuedOrdersAndEnds()
 		{
 			Plugin.Start(new CoreConnectionV8(), new RecordingLogger());
 			File.WriteAllText(Path.Combine(Common.OutboxLocation, "ORD13.Order"), "{\"key\": \"ORD13\", \"v9Tests\": \"CV19\", \"facilityLimsId\": \"F13\"}");
 
-			Assert.True(Task.Run(() => new UploadingClientAccess().Upload()).Wait(TimeSpan.FromSeconds(30)));
+			await Task.Run(() => new UploadingClientAccess().Upload()).WaitAsync(TimeSpan.FromSeconds(30));
 
 			Assert.Contains("\"facilityClientKey\": \"F13\"", TakeFromOutbox("ORD13"));
 			Assert.Empty(Directory.GetFiles(Common.OutboxLocation));
