@@ -15,13 +15,13 @@ fi
 id "$user" >/dev/null 2>&1 || useradd -m -s /bin/bash "$user"
 echo "$user:$pass" | chpasswd
 install -d -o "$user" -g "$user" "/home/$user/Inbox" "/home/$user/Outbox"
-if [ -f "$dir/sshd.pid" ] && kill -0 "$(cat "$dir/sshd.pid")" 2>/dev/null; then
-  echo "SFTP server already running on 127.0.0.1:$port"
-  echo "Host key fingerprint: $(ssh-keygen -lf "$dir/host_ed25519_key.pub" | cut -d' ' -f2)"
-  exit 0
-fi
 mkdir -p "$dir" /run/sshd
 [ -f "$dir/host_ed25519_key" ] || ssh-keygen -q -t ed25519 -N '' -f "$dir/host_ed25519_key"
+echo "Host key fingerprint: $(ssh-keygen -lf "$dir/host_ed25519_key.pub" | cut -d' ' -f2)"
+if [ -f "$dir/sshd.pid" ] && kill -0 "$(cat "$dir/sshd.pid")" 2>/dev/null; then
+  echo "SFTP server already running on 127.0.0.1:$port"
+  exit 0
+fi
 cat > "$dir/sshd_config" <<CONF
 ListenAddress 127.0.0.1
 Port $port
@@ -35,4 +35,3 @@ Subsystem sftp internal-sftp
 CONF
 /usr/sbin/sshd -f "$dir/sshd_config"
 echo "SFTP server started on 127.0.0.1:$port"
-echo "Host key fingerprint: $(ssh-keygen -lf "$dir/host_ed25519_key.pub" | cut -d' ' -f2)"

@@ -26,12 +26,12 @@ namespace Velvirex.SyncSide.Tests
 	{
 		public static DataSynchronizer Start(CoreConnectionV8 core, ILogger logger)
 		{
-			// The plug-in trusts the server's own host key alone, as its script made it.
-			var hostKey = File.ReadAllText("/etc/ssh/velvirex/host_ed25519_key.pub").Split(' ')[1];
 			var synchronizer = new DataSynchronizer();
 			// A new AppId a test keeps its local sFtp folders apart from the others'.
 			synchronizer.Setup(new ClientSynchronizerSetup { AppId = "Tests" + Guid.NewGuid().ToString("N"), Settings = new SynchronizerSettings(), CoreConnection = core, Logger = logger });
-			Common.Settings.HostKeyFingerprint = "SHA256:" + Convert.ToBase64String(SHA256.HashData(Convert.FromBase64String(hostKey))).TrimEnd('=');
+			// The plug-in trusts the server's own host key alone, as its script made it.
+			var hostKey = Convert.FromBase64String(File.ReadAllText("/etc/ssh/velvirex/host_ed25519_key.pub").Split(' ')[1]);
+			Common.Settings.HostKeyFingerprint = "SHA256:" + Convert.ToBase64String(SHA256.HashData(hostKey)).TrimEnd('=');
 			return synchronizer;
 		}
 
