@@ -22,15 +22,15 @@ namespace Velvirex.SyncSide
         public override List<JournalIndex> GetNextJournals()
         {
             Common.ClientAccess.GetUpdatesFor("RR_REPORT_DELIVERY_QUEUE", "", "", 0);
-            var queuedFolders = Directory.EnumerateFiles(Common.InboxLocation, "*.Pending");
+            var queuedFiles = Directory.EnumerateFiles(Common.InboxLocation, "*.Pending");
             var journalsDone = new List<JournalIndex>();
-            foreach (var queuedFile in queuedFolders)
+            foreach (var queuedFile in queuedFiles)
             {
-                var folderName = Path.GetFileNameWithoutExtension(queuedFile);
-                var infoInfo = folderName.Split(new char[] { '.' });
-                var primaryResultId = infoInfo[0];
-                var specimenId = infoInfo[1];
-                var resultedDate = infoInfo[2];
+                var fileName = Path.GetFileNameWithoutExtension(queuedFile);
+                var nameParts = fileName.Split(new char[] { '.' });
+                var primaryResultId = nameParts[0];
+                var specimenId = nameParts[1];
+                var resultedDate = nameParts[2];
                 journalsDone.Add(new JournalIndex()
                 {
                     CrudAction = "Upsert",
@@ -57,13 +57,13 @@ namespace Velvirex.SyncSide
         public override JObject UpdateCoreJournalItem(JournalIndex journal, JObject coreItem)
         {
             var reportLocation = journal.JournalRecordKey;
-            var folderName = Path.GetFileNameWithoutExtension(reportLocation);
-            var infoInfo = folderName.Split(new char[] { '.' });
-            var primaryResultId = infoInfo[0];
-            var specimenId = infoInfo[1];
-            var resultedDate = infoInfo[2];
-            var orderResult = infoInfo[3];
-            var localId = infoInfo[4];
+            var fileName = Path.GetFileNameWithoutExtension(reportLocation);
+            var nameParts = fileName.Split(new char[] { '.' });
+            var primaryResultId = nameParts[0];
+            var specimenId = nameParts[1];
+            var resultedDate = nameParts[2];
+            var orderResult = nameParts[3];
+            var localId = nameParts[4];
 
             var order = Common.Core.Get<TestOrderInfo>("TestOrder",primaryResultId);
             if (order == null)
@@ -85,7 +85,7 @@ namespace Velvirex.SyncSide
             reportInfo.AttachedToEntity =  "TestOrder";
             reportInfo.AttachedToKey = primaryResultId;
             reportInfo.AttachedToRepo= "TestOrder";
-            reportInfo.UpsertClientKey(Common.ClientId, folderName);
+            reportInfo.UpsertClientKey(Common.ClientId, fileName);
             reportInfo.TypeOfReport = "Final";
             reportInfo.Outcome = orderResult;
             reportInfo.DateReceived = DateTime.Now;
