@@ -59,31 +59,31 @@ namespace Velvirex.SyncSide
 		{
 			var baseFileName = FileNameStartsWith + "~" + Settings.ClientCode + "~";
 			DataAccess.GetFilesFromInbox(baseFileName, InboxLocation);
-			var jsonFiles = Directory.GetFiles(InboxLocation, baseFileName + "*.pdf");
-			foreach (var FilePath in jsonFiles)
+			var resultFiles = Directory.GetFiles(InboxLocation, baseFileName + "*.pdf");
+			foreach (var filePath in resultFiles)
 			{
-				var jsonName = Path.GetFileName(FilePath);
+				var fileName = Path.GetFileName(filePath);
 				try
 				{
-					var newFileName = RenameFileFromClient(jsonName);
+					var newFileName = RenameFileFromClient(fileName);
 					if (string.IsNullOrEmpty(newFileName))
 					{
-						var newErrorFileName = Path.ChangeExtension(FilePath, ".ISSUE");
-						File.Move(FilePath, newErrorFileName);
+						var newErrorFileName = Path.ChangeExtension(filePath, ".ISSUE");
+						File.Move(filePath, newErrorFileName);
 						continue;
 					}					
 					var savePath = Path.Combine(InboxLocation, newFileName);
 					if (File.Exists(savePath))
 						File.Delete(savePath);
-					File.Move(FilePath, savePath);
+					File.Move(filePath, savePath);
 				}
 				catch (Exception ex)
 				{
-					var newFileName = Path.ChangeExtension(FilePath, ".ISSUE");
+					var newFileName = Path.ChangeExtension(filePath, ".ISSUE");
 					if (File.Exists(newFileName))
 						File.Delete(newFileName);
-					File.Move(FilePath, newFileName);
-					Logger.LogError("There was an error with retrieving files from the FTP:\nError: " + ex.Message + "\nFile: " + jsonName + "\nStack: ClientAccess.GetUpdatesFor");
+					File.Move(filePath, newFileName);
+					Logger.LogError("There was an error with retrieving files from the FTP:\nError: " + ex.Message + "\nFile: " + fileName + "\nStack: ClientAccess.GetUpdatesFor");
 				}
 			}
 
