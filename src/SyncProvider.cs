@@ -184,7 +184,7 @@ namespace Velvirex.SyncSide
 		}
 		public DataTable GetStaticDataFor(string category)
 		{
-			var data = GetStaticDataTable();
+			GetStaticDataTable();
 			switch (category)
 			{
 				case "Race":
@@ -267,7 +267,6 @@ namespace Velvirex.SyncSide
 					if (orderFiles.Length == 0)
 						break;
 					var orderList = new List<Dictionary<string, object>>();
-					var fileCount = 0;
 					foreach (var orderFilePath in orderFiles)
 					{
 						var jsonObj = FileStorage.LoadFromFile<Dictionary<string, object>>(orderFilePath);
@@ -284,8 +283,6 @@ namespace Velvirex.SyncSide
 								File.Delete(orderFilePath);
 							else
 								throw new Exception("Error: File Upload failed!\nError: " + response.Message + "\nStack: ClientAccess.SendToFtp");
-
-							fileCount++;
 						}
 						catch (Exception ex)
 						{
@@ -339,8 +336,7 @@ namespace Velvirex.SyncSide
 		}
 		private DataTable jsonStringToTable(string jsonContent)
 		{
-			DataTable dt = JsonConvert.DeserializeObject<DataTable>(jsonContent);
-			return dt;
+			return JsonConvert.DeserializeObject<DataTable>(jsonContent);
 		}
 		public void ScheduleAction(Action action, DateTime executionTime)
 		{
@@ -520,8 +516,7 @@ namespace Velvirex.SyncSide
 
         private string ConvertPhoneNumber(string phone)
         {
-            var regex = Regex.Replace(phone, @"(\d{3})(\d{3})(\d{4})", "$1/$2-$3"); 
-            return regex;
+            return Regex.Replace(phone, @"(\d{3})(\d{3})(\d{4})", "$1/$2-$3");
         }
 
 		private string ConvertToXML(object model)
