@@ -521,7 +521,7 @@ namespace Velvirex.SyncSide
 
 		private string ConvertToXML(object model)
 		{
-			var newXml = new XmlSerializer(typeof(Models.order));
+			var serializer = new XmlSerializer(typeof(Models.order));
 
 			var str = new StringBuilder();
             using (XmlWriter writer = XmlWriter.Create(str, new XmlWriterSettings
@@ -529,7 +529,7 @@ namespace Velvirex.SyncSide
                 Encoding = Encoding.UTF8
             }))
             {
-                newXml.Serialize(writer, model);
+                serializer.Serialize(writer, model);
             }
 
 			return str.ToString();
