@@ -234,19 +234,15 @@ namespace Velvirex.SyncSide
             }
             else
             {
-                var client = pieces[2];
-                var accountCode = pieces[2];
-                var from = pieces[4];
-                var to = pieces[5];
-                var messageType = pieces[6];
+                var timestamp = pieces[6];
                 var deIdentifier = pieces[8];
                 var orderResult = pieces[9];
-                var extension = pieces[10];
+                var resultFileName = pieces[10];
 
-                var resultID = extension.Split(new char[] { '.' })[0];
-                var extension2 = extension.Split(new char[] { '.' })[1];
+                var resultID = resultFileName.Split(new char[] { '.' })[0];
+                var extension = resultFileName.Split(new char[] { '.' })[1];
                 
-                var newFileName = deIdentifier + "." + resultID + "." + messageType + "." + orderResult + "." + extension2 + ".Pending";
+                var newFileName = deIdentifier + "." + resultID + "." + timestamp + "." + orderResult + "." + extension + ".Pending";
                 return newFileName;
             }
 		}
